@@ -82,7 +82,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile
         }
 
         // Stort Data in Xml Datei
-        public void SaveDataToFile(bool generalfileflag, clsCertificate certificate = null)
+        public void SaveDataToFile(bool generalfileflag = false, clsCertificate certificate = null)
         {
             if (string.IsNullOrEmpty(Statics.LocalCachePath))
             {

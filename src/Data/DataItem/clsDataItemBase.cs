@@ -364,7 +364,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 		/// <param name="text">string</param>
 		/// <param name="defvalue">Default value</param>
 		/// <returns>DateTime</returns>
-		public static DateTime? ParseDate(string text, DateTime? defvalue)
+		public static DateTime? ParseDate(string text, DateTime? defvalue = null)
 		{
 			DateTime? result = defvalue;
 			if (!string.IsNullOrEmpty(text))
