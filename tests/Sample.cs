@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using PWID.Classes;
 using SOLRIREL.UpdateManager.Serializer;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem;
@@ -18,6 +19,15 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          Directory.CreateDirectory(folder);
          Statics.XsdPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xsd");
          return folder;
+      }
+
+      /// <summary>
+      /// Base64 of test certificate n (1 or 2): PKCS#12 with its private key, or DER without it.
+      /// </summary>
+      internal static string Certificate(int n, bool privatekey = true)
+      {
+         byte[] data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "server" + n + ".p12"));
+         return Convert.ToBase64String(privatekey ? data : new X509Certificate2(data, "").RawData);
       }
 
       internal static clsDataItemInstallItem InstallItem(string version = "1.2.3")
