@@ -401,8 +401,8 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
       }
 
       /// <summary>
-      /// Only FDT12_XML returns data; for FDT2_COLLECTION the types are resolved but null is
-      /// returned, as for UNKNOWN.
+      /// FDT12_XML returns the XML text; FDT2_COLLECTION reads the collection back from Data with
+      /// the stored types; UNKNOWN returns null.
       /// </summary>
       public object GetData()
       {
@@ -424,6 +424,13 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                      // string.
                      pTypeList.Add(Type.GetType(type));
                   }
+               }
+               // The first stored type is the object's own, the rest are its known types.
+               DataContractSerializer pS = new DataContractSerializer(pTypeList[0], pTypeList.Skip(1));
+               using (StringReader sr = new StringReader(this.Data))
+               using (System.Xml.XmlReader xr = System.Xml.XmlReader.Create(sr))
+               {
+                  pData = pS.ReadObject(xr);
                }
                break;
          }

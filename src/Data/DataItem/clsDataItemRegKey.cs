@@ -104,7 +104,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                 // Wert aus Key holen
                 if (subkey != null)
                 {
-                    result = subkey.GetValue(dataitem.Item, null);
+                    result = subkey.GetValue(dataitem.Item, defvalue);
                 }
             }
             catch  
