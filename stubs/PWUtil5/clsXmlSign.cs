@@ -13,7 +13,7 @@ namespace PWUtil5
    /// </summary>
    public class clsCertificate
    {
-      public readonly X509Certificate2 Certificate;
+      internal readonly X509Certificate2 Certificate;
       public readonly Exception Exception;
 
       public clsCertificate(string base64text)
