@@ -3,7 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using PWID.Classes;
-using SOLRIREL.UpdateManager.Serializer;
+using PWUtil5;
+using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem;
 
 namespace SOLRIREL.UpdateManager.Serializer.Tests
@@ -28,6 +29,17 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
       {
          byte[] data = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "server" + n + ".p12"));
          return Convert.ToBase64String(privatekey ? data : new X509Certificate2(data, "").RawData);
+      }
+
+      /// <summary>
+      /// Saves the file into a new folder, signed with certificate n where n is not 0, and returns
+      /// its text as an update server serves it.
+      /// </summary>
+      internal static string SavedText(clsDataFileBase file, int n)
+      {
+         string filename = Path.Combine(NewFolder(), "file.pwupd");
+         file.SaveDataToFile(filename, false, n == 0 ? null : new clsCertificate(Certificate(n)));
+         return File.ReadAllText(filename);
       }
 
       internal static clsDataItemInstallItem InstallItem(string version = "1.2.3")

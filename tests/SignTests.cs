@@ -10,16 +10,11 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
 {
    public class SignTests
    {
-      /// <summary>
-      /// Saves an install-info file, signed with certificate n where n is not 0, and returns its text.
-      /// </summary>
-      internal static string InstallFile(string folder, int n, string version = "1.2.3", string fileversion = clsDataFileBase.CFILEVERSION)
+      internal static string InstallFile(int n, string version = "1.2.3", string fileversion = clsDataFileBase.CFILEVERSION)
       {
          var file = new clsDataFileInstallItem { FileVersion = fileversion };
          file.AddItem(Sample.InstallItem(version));
-         string filename = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".pwupd");
-         file.SaveDataToFile(filename, false, n == 0 ? null : new clsCertificate(Sample.Certificate(n)));
-         return File.ReadAllText(filename);
+         return Sample.SavedText(file, n);
       }
 
       [Fact]
@@ -37,15 +32,14 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
       [Fact]
       public void LoadFromServerChecksFileVersionAndSignature()
       {
-         string folder = Sample.NewFolder();
          var certificate = new clsCertificate(Sample.Certificate(1, false));
          using (var server = new TestServer())
          {
-            server.Files["signed"] = InstallFile(folder, 1);
+            server.Files["signed"] = InstallFile(1);
             server.Files["changed"] = server.Files["signed"].Replace("1.2.3", "9.9.9");
-            server.Files["unsigned"] = InstallFile(folder, 0);
-            server.Files["otherkey"] = InstallFile(folder, 2);
-            server.Files["version"] = InstallFile(folder, 1, fileversion: "2");
+            server.Files["unsigned"] = InstallFile(0);
+            server.Files["otherkey"] = InstallFile(2);
+            server.Files["version"] = InstallFile(1, fileversion: "2");
 
             var file = clsDataFileBase.FactoryLoadFromServer<clsDataFileInstallItem>(server.Address + "signed", certificate);
             Assert.Equal("1.2.3", file.InstallItem.Version.Version);

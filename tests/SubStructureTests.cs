@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using PWID.Exceptions;
 using PWID.Interfaces;
-using PWUtil5;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem;
 using Xunit;
@@ -29,16 +27,14 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          }
       }
 
-      private static string DownloadFile(string folder, int n, params string[] addresses)
+      private static string DownloadFile(int n, params string[] addresses)
       {
          var file = new clsDataFileDownloadItem();
          foreach (string address in addresses)
          {
             file.AddItem(Sample.DownloadItem(address, address));
          }
-         string filename = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".pwupd");
-         file.SaveDataToFile(filename, false, new clsCertificate(Sample.Certificate(n)));
-         return File.ReadAllText(filename);
+         return Sample.SavedText(file, n);
       }
 
       /// <summary>
@@ -47,14 +43,13 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
       /// </summary>
       private static clsDataFileServer ServerList(TestServer server)
       {
-         string folder = Sample.NewFolder();
          string a = server.Address;
-         server.Files["a"] = DownloadFile(folder, 1, a + "a1", a + "a2");
-         server.Files["a1"] = SignTests.InstallFile(folder, 1, "1.0");
-         server.Files["a2"] = SignTests.InstallFile(folder, 1, "2.0");
-         server.Files["b"] = DownloadFile(folder, 2, a + "b1");
-         server.Files["b1"] = SignTests.InstallFile(folder, 2, "3.0");
-         server.Files["d"] = DownloadFile(folder, 2, a + "b1");
+         server.Files["a"] = DownloadFile(1, a + "a1", a + "a2");
+         server.Files["a1"] = SignTests.InstallFile(1, "1.0");
+         server.Files["a2"] = SignTests.InstallFile(1, "2.0");
+         server.Files["b"] = DownloadFile(2, a + "b1");
+         server.Files["b1"] = SignTests.InstallFile(2, "3.0");
+         server.Files["d"] = DownloadFile(2, a + "b1");
          var list = new clsDataFileServer();
          foreach (var entry in new[] { "A1a", "B2b", "C1c", "D1d", "E0a", "F9a" })
          {
