@@ -1,8 +1,9 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using PWID.Classes;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem;
@@ -10,6 +11,13 @@ using Xunit;
 
 namespace SOLRIREL.UpdateManager.Serializer.Tests
 {
+   [DataContract]
+   public class HostInfo
+   {
+      [DataMember]
+      public string Serial { get; set; }
+   }
+
    public class CatalogueNodeTests
    {
       [Fact]
@@ -27,7 +35,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          };
          node.DeviceBitmap.SetPixel(0, 1, Color.Blue);
          node.Info["P2"] = "<Ident xmlns=\"urn:fdt\" Serial=\"1\" />";
-         node.Info["P3"] = new ArrayList { "text", 42 };
+         node.Info["P3"] = new List<HostInfo> { new HostInfo { Serial = "S1" }, new HostInfo { Serial = "S2" } };
          node.Info["P4"] = new InvalidOperationException("no information");
 
          var install = Sample.InstallItem();
@@ -51,7 +59,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          Assert.Equal(enumDeviceTypeInformationType.FDT12_XML, information[0].DeviceTypeInformationType);
          Assert.Equal("<Ident xmlns=\"urn:fdt\" Serial=\"1\" />", information[0].GetData());
          Assert.Equal(enumDeviceTypeInformationType.FDT2_COLLECTION, information[1].DeviceTypeInformationType);
-         Assert.Equal(new ArrayList { "text", 42 }, (ArrayList)information[1].GetData());
+         Assert.Equal(new[] { "S1", "S2" }, ((List<HostInfo>)information[1].GetData()).Select(info => info.Serial));
       }
    }
 }

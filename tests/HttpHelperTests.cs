@@ -76,7 +76,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          string text = File.ReadAllText(log);
          Assert.Contains("## URL       : http://127.0.0.1", text);
          Assert.Contains("## RESPONSE  :\ncontent\n## END", text);
-         Assert.Contains("## REQUEST : \nbody", text);
+         Assert.Contains(" Method: POST\n## REQUEST : \nbody", text);
          Assert.EndsWith("note\n", text);
          Assert.DoesNotContain("HEAD", text);
       }

@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile;
 using SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem;
 using Xunit;
@@ -57,6 +59,26 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          Assert.Equal("HART", node.GetItem<clsDataItemSupportedProtocol>(false).Name);
          Assert.Equal("P2", node.GetItem<clsDataItemRequiredProtocol>(false).Id);
          Assert.Equal("P2", node.GetItem<clsDataItemDeviceTypeInformation>(false).ProtocolId);
+      }
+
+      [Fact]
+      public void ElementsUnknownToThisVersionAreKeptWhereTheyWereBySave()
+      {
+         string filename = Path.Combine(Sample.NewFolder(), "fragment.pwupd");
+         ServerFragment().SaveDataToFile(filename, false);
+         var xml = XDocument.Load(filename);
+         XNamespace ns = xml.Root.Name.Namespace;
+         xml.Root.Add(new XElement(ns + "NEWROOT"));
+         xml.Descendants(ns + "FILE").First().Add(new XElement(ns + "FUTURE", new XAttribute("Level", 2), new XElement(ns + "X", "x")));
+         xml.Save(filename);
+
+         clsDataFileBase.FactoryLoadFromFile<clsDataFileServerFragment>(filename).SaveDataToFile(filename, false);
+         var saved = XDocument.Load(filename);
+         Func<XDocument, string> names = doc => string.Join(" ", doc.Descendants().Select(element => element.Name.LocalName).OrderBy(name => name));
+         Assert.Equal(names(xml), names(saved));
+         Assert.Equal(xml.Root.Name, saved.Descendants(ns + "NEWROOT").Single().Parent.Name);
+         Assert.Equal("FILE", saved.Descendants(ns + "FUTURE").Single().Parent.Name.LocalName);
+         Assert.Equal("2", saved.Descendants(ns + "FUTURE").Single().Attribute("Level").Value);
       }
 
       [Fact]

@@ -44,6 +44,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
             var file = clsDataFileBase.FactoryLoadFromServer<clsDataFileInstallItem>(server.Address + "signed", certificate);
             Assert.Equal("1.2.3", file.InstallItem.Version.Version);
             Assert.Equal("signed", file.Filename);
+            Assert.DoesNotContain("Signature", Sample.SavedText(file, 0));
 
             Func<string, string> error = name => Assert.ThrowsAny<Exception>(() => clsDataFileBase.FactoryLoadFromServer<clsDataFileInstallItem>(server.Address + name, certificate)).Message;
             Assert.Contains("not valid", error("changed"));

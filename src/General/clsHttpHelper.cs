@@ -166,7 +166,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                string pS = "## START     : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
                pS += "\n## URL       : " +  url.AbsoluteUri + " Method: " + method;
                if( content != null)
-                  pS += "## REQUEST : \n" + content;
+                  pS += "\n## REQUEST : \n" + content;
                WriteLog(pS);
             }
 

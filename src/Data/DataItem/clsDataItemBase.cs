@@ -782,6 +782,17 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 				}
 			}
 
+			// Text, whitespace, elements outside the file's namespace (the XML signature) and the
+			// item's own XmlElement members are read elsewhere or written anew, so they are not kept.
+			found = found || element.NodeType != XmlNodeType.Element || element.NamespaceURI != (defaultnamespace ?? string.Empty);
+			foreach (PropertyInfo pi in GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+			{
+				foreach (XmlElementAttribute attribute in pi.GetCustomAttributes(typeof(XmlElementAttribute), true))
+				{
+					found = found || attribute.ElementName == element.Name;
+				}
+			}
+
 			if (!found)
 			{
 				// Kept as outer XML so elements this version does not know are not lost on a later
@@ -884,6 +895,14 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 					// plus pos points at the element written for list[i].
 					list[i].SaveData(element.ChildNodes[i + pos]);
 				}
+			}
+
+			// Elements this version does not know go back into the element they were read from.
+			foreach (string xml in m_UnknownItemList)
+			{
+				XmlDocumentFragment fragment = element.OwnerDocument.CreateDocumentFragment();
+				fragment.InnerXml = xml;
+				element.AppendChild(fragment);
 			}
 		}
 

@@ -394,7 +394,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 
                foreach (Type t in pIt)
                {
-                  this.TypeList.Add(t.ToString());
+                  this.TypeList.Add(t.AssemblyQualifiedName);
                }
             }
          }
@@ -420,8 +420,8 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                {
                   foreach (string type in this.TypeList)
                   {
-                     // Type.GetType returns null for names it cannot resolve from a plain type
-                     // string.
+                     // The stored names are assembly-qualified, so Type.GetType also finds the
+                     // host's own types.
                      pTypeList.Add(Type.GetType(type));
                   }
                }
