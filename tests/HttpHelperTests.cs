@@ -37,6 +37,8 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
             Assert.Equal(new[] { "PUT", "text/xml", "<a>b</a>" }, new[] { server.Method, server.ContentType, server.Body });
             clsHttpHelper.Request(uri, "POST", new XDocument(new XElement("c")));
             Assert.Equal("<c />", server.Body);
+            result = clsHttpHelper.Request(uri, "POST");
+            Assert.Equal(new[] { "POST", "", "content" }, new[] { server.Method, server.Body, result.Response });
          }
       }
 

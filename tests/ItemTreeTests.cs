@@ -77,7 +77,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), clsDataItemBase.ParseDate("2020-01-02T03:04:05"));
          Assert.Equal(new DateTime(2020, 1, 2), clsDataItemBase.ParseDate("2020-01-02"));
          Assert.Equal(DateTime.Today.AddHours(14.5), clsDataItemBase.ParseDate("14:30:00"));
-         Assert.Equal(DateTime.MinValue, clsDataItemBase.ParseDate("2020-01-02 03:04:05", DateTime.MinValue));
+         Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), clsDataItemBase.ParseDate("2020-01-02 03:04:05", DateTime.MinValue));
          Assert.Null(clsDataItemBase.ParseDate(null));
 
          var text = new StringWriter();

@@ -31,11 +31,12 @@ namespace SOLRIREL.UpdateManager.Serializer.Tests
          item.Error = "again";
          item.SetState(QuaneVelEnumUpdateInfoDownloadState.DOWNLOADED);
          Assert.Equal("again", item.Error);
+         item.ErrorDate = new DateTime(2020, 1, 2, 3, 4, 5);
 
          item.SaveChanges();
          var loaded = clsDataFileBase.FactoryLoadFromFile<clsDataFileLocalInstallItem>(Path.Combine(Statics.LocalCachePath, "abc.pwupd")).GetItem<clsDataItemLocalInstallItem>(false);
-         Assert.Equal(new object[] { "abc", "Package", "setup.zip", 2048L, QuaneVelEnumUpdateInfoDownloadState.DOWNLOADED, "again" },
-            new object[] { loaded.Id, loaded.Caption, loaded.LocalFile, loaded.LocalFileSize, loaded.State, loaded.Error });
+         Assert.Equal(new object[] { "abc", "Package", "setup.zip", 2048L, QuaneVelEnumUpdateInfoDownloadState.DOWNLOADED, "again", item.ErrorDate },
+            new object[] { loaded.Id, loaded.Caption, loaded.LocalFile, loaded.LocalFileSize, loaded.State, loaded.Error, loaded.ErrorDate });
 
          Statics.LocalCachePath = null;
          Assert.Equal(0f, item.Progress);

@@ -163,7 +163,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
 
             if ( m_LogWriter != null)
             {
-               string pS = "## START     : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+               string pS = "## START     : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                pS += "\n## URL       : " +  url.AbsoluteUri + " Method: " + method;
                if( content != null)
                   pS += "\n## REQUEST : \n" + content;
@@ -197,7 +197,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                         else
                            pLog += "## RESPONSE  :\n" + pContent;
 
-                        pLog += "\n## END       : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+                        pLog += "\n## END       : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                         WriteLog(pLog);
                      }
 
@@ -209,7 +209,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                   PWDebug.ShowData(enumDebugLevel.DEBUGLEVEL_NORMAL, "HTTP Response: " + url.ToString() + " Elapsed: " + pPerfTime.TimeElapstMS.ToString("0") + "ms EXCEPTION: " + e.Message);
                   if (m_LogWriter != null)
                   {
-                     string pLog = "## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+                     string pLog = "## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                      WriteLog(pLog);
                   }
                   pHttpResult = new clsHttpRequestResult(e);
@@ -218,7 +218,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
             }
             else
             {
-               // The body writer is closed before GetResponse so the content is fully sent.
+               // The request stream is closed before GetResponse so the content, if any, is fully sent.
                using (Stream requestStream = request.GetRequestStream())
                {
                   if( content != null)
@@ -228,6 +228,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                         requestWriter.Write(content);
                      }
                   }
+                  requestStream.Close();
 
                   try
                   {
@@ -240,7 +241,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                            string pContent = reader.ReadToEnd();
                            if (m_LogWriter != null)
                            {
-                              string pLog = "## RESPONSE  :\n" + pContent + "\n## END       : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+                              string pLog = "## RESPONSE  :\n" + pContent + "\n## END       : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                               WriteLog(pLog);
                            }
                            pHttpResult = new clsHttpRequestResult(response.StatusCode, pContent, response.Headers);
@@ -252,7 +253,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
                      PWDebug.ShowData(enumDebugLevel.DEBUGLEVEL_NORMAL, "HTTP Response: " + url.ToString() + " Elapsed: " + pPerfTime.TimeElapstMS.ToString("0") + "ms EXCEPTION: " + e.Message);
                      if (m_LogWriter != null)
                      {
-                        string pLog = "## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+                        string pLog = "## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                         WriteLog(pLog);
                      }
                      pHttpResult = new clsHttpRequestResult(e);
@@ -266,7 +267,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.General
             {
                // Reached when setup or sending fails, so the start and URL lines are written again
                // here.
-               string pLog = "## START     : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz") + "\n## URL       : " + url.AbsoluteUri + " Method: " + method + "\n## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss.ffffzzz");
+               string pLog = "## START     : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz") + "\n## URL       : " + url.AbsoluteUri + " Method: " + method + "\n## RESPONSE  :\n## Exception: " + e.Message + "\n## END       : " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffffzzz");
                WriteLog(pLog);
             }
 

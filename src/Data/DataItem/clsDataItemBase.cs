@@ -35,7 +35,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 				{
 					// Written with a "T" separator, which is the first format ParseDate tries, so
 					// saved values read back unchanged.
-					result = LastUpdate.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+					result = LastUpdate.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 				}
 
 				return result;
@@ -113,6 +113,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 			m_DateFormatList = new List<string>
 			{
 				"yyyy-MM-ddTHH:mm:ss",
+				"yyyy-MM-dd HH:mm:ss",
 				"yyyy-MM-ddTHH:mm",
 				"yyyy-MM-dd",
 				"HH:mm:ss",
@@ -392,9 +393,8 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 		{
 			if (value != null)
 			{
-				// Uses a space instead of the "T" written by LastUpdateString; ParseDate has no
-				// format for a space, so such values read back as defvalue.
-				wrt.WriteAttributeString(name, value.Value.ToString("yyyy-MM-dd HH:mm:ss"));
+				// Uses a space instead of the "T" written by LastUpdateString; ParseDate reads both.
+				wrt.WriteAttributeString(name, value.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
 			}
 		}
 

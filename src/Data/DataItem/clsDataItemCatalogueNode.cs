@@ -155,11 +155,9 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                this.DeviceBitmap = null;
                return;
             }
-            // The stream is disposed right after the Bitmap is built from it.
-            using (MemoryStream ms = new MemoryStream(value))
-            {
-               this.DeviceBitmap = new Bitmap(ms);
-            }
+            // GDI+ reads from the stream for the Bitmap's lifetime, so the stream stays open.
+            MemoryStream ms = new MemoryStream(value);
+            this.DeviceBitmap = new Bitmap(ms);
          }
       }
 

@@ -138,7 +138,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 				string result = null;
 				if (ErrorDate != null)
 				{
-					result = ErrorDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
+					result = ErrorDate.Value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 				}
 				return result;
 			}
@@ -149,8 +149,8 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 		}
 
 		/// <summary>
-		/// Setting a non-empty error stamps ErrorDate with the current time; clearing it clears the
-		/// date.
+		/// Setting a non-empty error stamps ErrorDate with the current time, unless a date stands
+		/// without an error (as ErrorDate, read first, does on load); clearing it clears the date.
 		/// </summary>
 		[XmlAttribute]
 		public string Error
@@ -161,10 +161,12 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
 			}
 			set
 			{
+				string previous = m_Error;
 				m_Error = value;
 				if (!string.IsNullOrEmpty(m_Error))
 				{
-					ErrorDate = DateTime.Now;
+					if (ErrorDate == null || !string.IsNullOrEmpty(previous))
+						ErrorDate = DateTime.Now;
 				}
 				else
 				{

@@ -105,6 +105,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                 if (subkey != null)
                 {
                     result = subkey.GetValue(dataitem.Item, defvalue);
+                    subkey.Close();
                 }
             }
             catch  
