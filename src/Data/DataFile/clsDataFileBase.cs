@@ -158,7 +158,6 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile
             // Datei ist XSD konform, auslesen
             T tmpInstance = (T)Activator.CreateInstance(typeof(T));
             String defaultNamespace = tmpInstance.DefaultNamespace;
-            var test1 = tmpInstance.XsdFile;
             XmlSerializer deserializer;
             using (StringReader stringread = new StringReader(xmldoc.DocumentElement.OuterXml))
             {
@@ -336,7 +335,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataFile
                                 progress = progress + (progressrange / list.Count);
                             }
 
-                            ((IQuaneVelWindow)wnd).BeginProgress(progress, "Read information from " + uri.Host, null, null);
+                            wnd.BeginProgress(progress, "Read information from " + uri.Host, null, null);
                             if (wnd.ProgressCancellationToken.IsCancellationRequested)
                             {
                                 throw new PWID.Exceptions.QuaneVelExceptionUserCancel();
