@@ -58,7 +58,7 @@ namespace SOLRIREL.UpdateManager.Serializer.Classes.Data.DataItem
                         break;
                     case "HKEY_CURRENT_USER":
                         regkey = Microsoft.Win32.Registry.CurrentUser;
-                        break; ;
+                        break;
                     case "HKEY_LOCAL_MACHINE":
                         // \Software\Classes abfragen, wenn vorhanden Classes, ansonsten LocalMachine
 
